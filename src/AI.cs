@@ -86,17 +86,12 @@ public class AI
                             WB.MoveTo(move.StartSq[0],move.StartSq[1], move, false);
                             movecount++;
                             // Captures are weighted by remaining depth, so earlier captures count
-                            // more. Taking an Archer (6) at depth 3 with multiplier 1 adds 18.
-                            int material_score = move.Cap1 != null ? (scoreValues[move.Cap1.type] * depth * TurnMultiplier) : 0;
+                            // more. Taking an Archer (6) at depth 3 adds 18 for the side that takes it.
+                            int material_score = move.Cap1 != null ? (scoreValues[move.Cap1.type] * depth) : 0;
 
-                            if (!initialTurn)
-                            {
-                                score = (FindMoveNegaMaxAlphaBeta(!Turn, depth - 1, -beta, -alpha, -TurnMultiplier, ref WB.WarBoardPieces, WB.frozen, WB) - material_score);
-                            }
-                            else
-                            {
-                                score = (FindMoveNegaMaxAlphaBeta(!Turn, depth - 1, -beta, -alpha, -TurnMultiplier, ref  WB.WarBoardPieces, WB.frozen, WB) + material_score);
-                            }
+                            // The child's score is the opponent's, so it is negated, and its window is
+                            // shifted by the capture that is added to it.
+                            score = -FindMoveNegaMaxAlphaBeta(!Turn, depth - 1, material_score - beta, material_score - alpha, -TurnMultiplier, ref WB.WarBoardPieces, WB.frozen, WB) + material_score;
                             Debug.Log(Turn + " " + score);
                             // With >=, a later move with an equal score replaces an earlier one,
                             // so at the root the last of the tied moves is kept.

@@ -206,7 +206,8 @@ public class Elite : WarBoardPiece
 
                             int moveKey2 = int.Parse(endCol.ToString() + endRow.ToString());
                             Move newMove2 = new Move(prevPosition, endPosition, cap1, cap2, choose, moveKey2);
-                            moves.Add(moveKey2, newMove2);
+                            // On (0,0) "00" is 0, the key of the same capture added above as "0000".
+                            moves.TryAdd(moveKey2, newMove2);
 
                             foreach (WarBoardPiece adjPiece in adjPieces.Values)
                             {

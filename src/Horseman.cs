@@ -147,7 +147,8 @@ public class Horseman : WarBoardPiece
                     moves.Add(moveKey, newMove);
 
                     moveKey = int.Parse(endCol.ToString() + endRow.ToString() + endCol.ToString() + endRow.ToString());
-                    moves.Add(moveKey, newMove);
+                    // On (0,0) "0000" is 0, the key under which this move stands already.
+                    moves.TryAdd(moveKey, newMove);
 
                     foreach (WarBoardPiece adjPiece in adjPieces.Values)
                     {
@@ -173,7 +174,8 @@ public class Horseman : WarBoardPiece
                     moves.Add(moveKey, newMove);
 
                     moveKey = int.Parse(endCol.ToString() + endRow.ToString() + endCol.ToString() + endRow.ToString());
-                    moves.Add(moveKey, newMove);
+                    // On (0,0) "0000" is 0, the key under which this move stands already.
+                    moves.TryAdd(moveKey, newMove);
 
                     foreach (WarBoardPiece adjPiece in adjPieces.Values)
                     {
@@ -189,7 +191,8 @@ public class Horseman : WarBoardPiece
 
                             moveKey = int.Parse(endCol.ToString() + endRow.ToString() + adjPiece.currentX.ToString() + adjPiece.currentY.ToString());
 
-                            moves.Add(moveKey, newMove);
+                            // From (0,0) this key is the 2-digit one of the same move, added just above.
+                            moves.TryAdd(moveKey, newMove);
                         }
                     }
 

@@ -13,13 +13,3 @@ public enum CameraAngle
     LightTeam = 1,
     DarkTeam = 2,
 }
-public enum OpCode
-{
-    KEEPALIVE = 1,
-    WELCOME = 2,
-    STARTGAME = 3,
-    MAKEMOVE = 4,
-    UNDOMOVE = 5,
-    REMATCH = 6,
-    SHARENAME = 7,
-}

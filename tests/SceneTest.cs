@@ -1,0 +1,57 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The scripts share static state (the live components, NetUtility's callbacks, PlayerPrefs), so tests run one
+/// at a time and each leaves no component or callback behind.
+/// </summary>
+public abstract class SceneTest : IDisposable
+{
+    public virtual void Dispose()
+    {
+        foreach (MonoBehaviour behaviour in MonoBehaviour.Live.ToArray())
+            UnityEngine.Object.Destroy(behaviour);
+        foreach (FieldInfo field in typeof(NetUtility).GetFields())
+            field.SetValue(null, null);
+    }
+
+    /// <summary>A board whose Start has not run: no pieces until the test places them.</summary>
+    protected static WarBoard EmptyBoard() => new GameObject().AddComponent<WarBoard>();
+
+    /// <summary>The WarBoard scene loaded and started as the player does, for the GameType given.</summary>
+    protected static WarBoard Scene(int gameType)
+    {
+        PlayerPrefs.SetInt("GameType", gameType);
+        var board = (WarBoard)Player.LoadScene("WarBoard");
+        Player.Frame();
+        return board;
+    }
+
+    /// <summary>A local game whose board holds only the pieces given (type, team, x, y), Red to move.</summary>
+    protected static WarBoard LocalGame(params (WarBoardPieceType, int, int, int)[] pieces)
+    {
+        WarBoard board = Scene(0);
+        foreach (WarBoardPiece piece in board.WarBoardPieces)
+            if (piece != null)
+                UnityEngine.Object.Destroy(piece.gameObject);
+        board.WarBoardPieces = new WarBoardPiece[9, 9];
+        foreach (var (type, team, x, y) in pieces)
+            Place(board, type, team, x, y);
+        board.CheckFreeze(ref board.WarBoardPieces);
+        return board;
+    }
+
+    protected static WarBoardPiece Place(WarBoard board, WarBoardPieceType type, int team, int x, int y)
+    {
+        var piece = (WarBoardPiece)new GameObject().AddComponent(typeof(WarBoard).Assembly.GetType(type.ToString()), null);
+        piece.type = type;
+        piece.team = team;
+        piece.currentX = x;
+        piece.currentY = y;
+        return board.WarBoardPieces[x, y] = piece;
+    }
+}
