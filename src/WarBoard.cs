@@ -2,11 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Unity.Networking.Transport;
 
 /// <summary>
 /// The 9×9 board. WarBoardPieces[x, y] holds the piece on column x, row y; team 0 (Red) starts on rows 0
 /// and 1, team 1 (Brown) on rows 8 and 7. Its public methods are the buttons of the scene. A tile is
-/// 10·x + y, as the pieces' move keys are.
+/// 10·x + y, as the pieces' move keys are. GameType (PlayerPrefs) 0 plays against the AI; 1 joins the public
+/// server, 2 hosts a Server on the port and 3 joins "ServerIP", and the moves go over the network.
 /// </summary>
 public class WarBoard : MonoBehaviour
 {
@@ -16,6 +18,8 @@ public class WarBoard : MonoBehaviour
     [SerializeField] private float deathSize = 0.3f;
     [SerializeField] private float deathSpacing = 0.3f;
     [SerializeField] private int aiDepth = 2;
+    [SerializeField] private string publicServerAddress = "127.0.0.1";
+    [SerializeField] private ushort port = 8007;
 
     public WarBoardPiece[,] WarBoardPieces = new WarBoardPiece[TILE_COUNT_X, TILE_COUNT_Y];
     public List<WarBoardPiece> frozen = new List<WarBoardPiece>();
@@ -32,11 +36,49 @@ public class WarBoard : MonoBehaviour
     private int gameType;
     private int currentTeam = 0;
     private bool gameStarted = true;
+    private bool[] playerRematch = new bool[2];
+    private Server server;
+    private Client client;
 
     private void Start()
     {
         gameType = PlayerPrefs.GetInt("GameType");
         SpawnAllPieces();
+        if (gameType != 0)
+            StartOnline();
+    }
+
+    private void OnDestroy()
+    {
+        UnregisterEvents();
+    }
+
+    /// <summary>
+    /// The board takes no moves until the server starts the game. A bad address is logged, and the player can
+    /// go back to the menu.
+    /// </summary>
+    private void StartOnline()
+    {
+        gameStarted = false;
+        currentTeam = -1;
+        RegisterEvents();
+        string address = gameType == 1 ? publicServerAddress : PlayerPrefs.GetString("ServerIP");
+        NetworkEndpoint endpoint = NetworkEndpoint.LoopbackIpv4;
+        endpoint.Port = port;
+        if (gameType != 2 && !NetworkEndpoint.TryParse(address, port, out endpoint))
+        {
+            Debug.LogError("Not a server address: \"" + address + "\"");
+            return;
+        }
+        if (gameType == 2)
+        {
+            server = gameObject.AddComponent<Server>();
+            if (!server.Init(port))
+                return;
+        }
+        client = gameObject.AddComponent<Client>();
+        client.Init(endpoint);
+        Debug.Log("Waiting for an opponent");
     }
 
     public void SelectTile(int tile)
@@ -116,6 +158,8 @@ public class WarBoard : MonoBehaviour
             + (move.Cap1 != null ? " takes " + move.Cap1.type : "") + (move.Cap2 != null ? " and " + move.Cap2.type : "")
             + (promote != 0 ? ", promoted to " + (WarBoardPieceType)promote : ""));
         ClearSelection();
+        if (own && gameType != 0)
+            client.SendToServer(new NetMakeMove { StartX = move.StartSq[0], StartY = move.StartSq[1], Move = key, Team = currentTeam, Promote = promote });
         if (move.Cap1?.type == WarBoardPieceType.Warlord || move.Cap2?.type == WarBoardPieceType.Warlord)
         {
             gameOver = true;
@@ -144,6 +188,8 @@ public class WarBoard : MonoBehaviour
         UndoLast();
         if (gameType == 0 && !isRedTurn)
             UndoLast();
+        else if (gameType != 0)
+            client.SendToServer(new NetUndoMove { Team = currentTeam });
     }
 
     /// <summary>
@@ -176,13 +222,35 @@ public class WarBoard : MonoBehaviour
         Debug.Log("Move taken back, " + (isRedTurn ? "Red" : "Brown") + " to move");
     }
 
+    /// <summary>
+    /// Online, both boards start again once both players have asked.
+    /// </summary>
     public void Rematch()
     {
-        ResetBoard();
+        if (gameType != 0)
+        {
+            if (!gameStarted)
+            {
+                Debug.Log("Waiting for an opponent");
+                return;
+            }
+            playerRematch[currentTeam] = true;
+            client.SendToServer(new NetRematch { Team = currentTeam, Rematch = 1 });
+        }
+        if (gameType == 0 || playerRematch[1 - currentTeam])
+            ResetBoard();
     }
 
+    /// <summary>
+    /// Online, tells the opponent first. A hosted server goes down with the scene, after relaying that.
+    /// </summary>
     public void BackToMenu()
     {
+        if (client != null)
+        {
+            client.SendToServer(new NetRematch { Team = currentTeam, Rematch = 0 });
+            client.Shutdown();
+        }
         SceneManager.LoadScene("Menu");
     }
 
@@ -205,6 +273,7 @@ public class WarBoard : MonoBehaviour
         deadReds.Clear();
         deadBrowns.Clear();
         moveList.Clear();
+        playerRematch = new bool[2];
         SpawnAllPieces();
         isRedTurn = true;
         gameOver = false;
@@ -328,5 +397,81 @@ public class WarBoard : MonoBehaviour
         foreach (WarBoardPiece captured in new[] { move.Cap1, move.Cap2 })
             if (captured != null)
                 WarBoardPieces[captured.currentX, captured.currentY] = captured;
+    }
+
+    // Multiplayer
+    private void RegisterEvents()
+    {
+        NetUtility.C_WELCOME += OnWelcomeClient;
+        NetUtility.C_STARTGAME += OnStartGameClient;
+        NetUtility.C_MAKEMOVE += OnMakeMoveClient;
+        NetUtility.C_UNDOMOVE += OnUndoMoveClient;
+        NetUtility.C_REMATCH += OnRematchClient;
+        NetUtility.C_SHARENAME += OnShareNameClient;
+    }
+
+    private void UnregisterEvents()
+    {
+        NetUtility.C_WELCOME -= OnWelcomeClient;
+        NetUtility.C_STARTGAME -= OnStartGameClient;
+        NetUtility.C_MAKEMOVE -= OnMakeMoveClient;
+        NetUtility.C_UNDOMOVE -= OnUndoMoveClient;
+        NetUtility.C_REMATCH -= OnRematchClient;
+        NetUtility.C_SHARENAME -= OnShareNameClient;
+    }
+
+    private void OnWelcomeClient(NetMessage msg)
+    {
+        currentTeam = (msg as NetWelcome).Team;
+        Debug.Log(currentTeam == 0 ? "You play Red" : "You play Brown");
+    }
+
+    private void OnStartGameClient(NetMessage msg)
+    {
+        ResetBoard();
+        gameStarted = true;
+        client.SendToServer(new NetShareName { Team = currentTeam, PlayerName = PlayerPrefs.GetString("PlayerName") });
+    }
+
+    // The server relays every message to both players, so a message with this player's own team is ignored.
+    private void OnShareNameClient(NetMessage msg)
+    {
+        NetShareName sn = msg as NetShareName;
+        if (sn.Team != currentTeam)
+            Debug.Log("Your opponent is " + sn.PlayerName);
+    }
+
+    private void OnMakeMoveClient(NetMessage msg)
+    {
+        NetMakeMove mm = msg as NetMakeMove;
+        if (mm.Team == currentTeam)
+            return;
+        WarBoardPiece piece = WarBoardPieces[mm.StartX, mm.StartY];
+        if (piece != null && piece.GetAvailableMoves(ref WarBoardPieces, TILE_COUNT_X, TILE_COUNT_Y).TryGetValue(mm.Move, out Move move))
+            PlayMove(move, mm.Move, mm.Promote, false);
+        else
+            Debug.LogError("The opponent's move " + mm.Move + " from " + mm.StartX + mm.StartY + " is not on this board");
+    }
+
+    private void OnUndoMoveClient(NetMessage msg)
+    {
+        if ((msg as NetUndoMove).Team != currentTeam && moveList.Count > 0)
+            UndoLast();
+    }
+
+    private void OnRematchClient(NetMessage msg)
+    {
+        NetRematch rm = msg as NetRematch;
+        if (rm.Team == currentTeam)
+            return;
+        if (rm.Rematch == 0)
+        {
+            Debug.Log("Opponent left");
+            return;
+        }
+        playerRematch[rm.Team] = true;
+        Debug.Log("Your opponent wants a rematch");
+        if (playerRematch[currentTeam])
+            ResetBoard();
     }
 }

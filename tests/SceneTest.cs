@@ -17,6 +17,7 @@ public abstract class SceneTest : IDisposable
             UnityEngine.Object.Destroy(behaviour);
         foreach (FieldInfo field in typeof(NetUtility).GetFields())
             field.SetValue(null, null);
+        UnityEngine.SceneManagement.SceneManager.pending = null;
     }
 
     /// <summary>A board whose Start has not run: no pieces until the test places them.</summary>
@@ -32,9 +33,11 @@ public abstract class SceneTest : IDisposable
     }
 
     /// <summary>A local game whose board holds only the pieces given (type, team, x, y), Red to move.</summary>
-    protected static WarBoard LocalGame(params (WarBoardPieceType, int, int, int)[] pieces)
+    protected static WarBoard LocalGame(params (WarBoardPieceType, int, int, int)[] pieces) => Arrange(Scene(0), pieces);
+
+    /// <summary>Leaves only the pieces given (type, team, x, y) on the board.</summary>
+    protected static WarBoard Arrange(WarBoard board, params (WarBoardPieceType, int, int, int)[] pieces)
     {
-        WarBoard board = Scene(0);
         foreach (WarBoardPiece piece in board.WarBoardPieces)
             if (piece != null)
                 UnityEngine.Object.Destroy(piece.gameObject);
