@@ -50,15 +50,15 @@ public class Menu : MonoBehaviour
     public void PlayLocal()
     {
         PlayerPrefs.SetInt("GameType", 0);
+        SavePlayerData();
 
         SceneManager.LoadScene("WarBoard");
-        // The typed name is stored to PlayerPrefs only on the local path.
-        PlayerPrefs.SetString("PlayerName", PlayerName.text);
     }
 
     public void PlayPublic()
     {
         PlayerPrefs.SetInt("GameType", 1);
+        SavePlayerData();
 
 
         SceneManager.LoadScene("WarBoard");
@@ -67,6 +67,7 @@ public class Menu : MonoBehaviour
     public void PlayPrivateHost()
     {
         PlayerPrefs.SetInt("GameType", 2);
+        SavePlayerData();
 
 
 
@@ -78,9 +79,22 @@ public class Menu : MonoBehaviour
         PlayerPrefs.SetInt("GameType", 3);
         // The typed address is stored for the WarBoard scene to join.
         PlayerPrefs.SetString("ServerIP", ServerIPJoin.text);
+        SavePlayerData();
 
 
         SceneManager.LoadScene("WarBoard");
+    }
+
+    /// <summary>
+    /// Every Play path stores the typed name for the game (the online games share it) and saves both inputs for
+    /// the next Awake.
+    /// </summary>
+    private void SavePlayerData()
+    {
+        PlayerPrefs.SetString("PlayerName", PlayerName.text);
+        playerData.playerName = PlayerName.text;
+        playerData.IPAddress = ServerIPJoin.text;
+        dataService.SaveData("/PlayerData.json", playerData, false);
     }
 
     public void Options()
