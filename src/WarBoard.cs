@@ -37,7 +37,6 @@ public class WarBoard : MonoBehaviour
     private int currentTeam = 0;
     private bool gameStarted = true;
     private bool[] playerRematch = new bool[2];
-    private Server server;
     private Client client;
 
     private void Start()
@@ -70,12 +69,8 @@ public class WarBoard : MonoBehaviour
             Debug.LogError("Not a server address: \"" + address + "\"");
             return;
         }
-        if (gameType == 2)
-        {
-            server = gameObject.AddComponent<Server>();
-            if (!server.Init(port))
-                return;
-        }
+        if (gameType == 2 && !gameObject.AddComponent<Server>().Init(port))
+            return;
         client = gameObject.AddComponent<Client>();
         client.Init(endpoint);
         Debug.Log("Waiting for an opponent");
