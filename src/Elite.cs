@@ -194,7 +194,7 @@ public class Elite : WarBoardPiece
                             if (adjFighter || endPiece.type == WarBoardPieceType.Fighter)
                             {
                                 choose = true;
-                                int moveKey = int.Parse(endCol.ToString() + endRow.ToString() + endCol.ToString() + endRow.ToString());
+                                int moveKey = int.Parse("1" + endCol.ToString() + endRow.ToString() + endCol.ToString() + endRow.ToString());
                                 Move newMove = new Move(prevPosition, endPosition, cap1, cap2, choose, moveKey);
 
                                 moves.Add(moveKey, newMove);
@@ -206,8 +206,7 @@ public class Elite : WarBoardPiece
 
                             int moveKey2 = int.Parse(endCol.ToString() + endRow.ToString());
                             Move newMove2 = new Move(prevPosition, endPosition, cap1, cap2, choose, moveKey2);
-                            // On (0,0) "00" is 0, the key of the same capture added above as "0000".
-                            moves.TryAdd(moveKey2, newMove2);
+                            moves.Add(moveKey2, newMove2);
 
                             foreach (WarBoardPiece adjPiece in adjPieces.Values)
                             {
@@ -215,7 +214,7 @@ public class Elite : WarBoardPiece
                                 if (adjPiece == null) continue;
                                 if (adjPiece.type == WarBoardPieceType.Fighter || endPiece.type == WarBoardPieceType.Fighter)
                                 {
-                                    int moveKey = int.Parse(endCol.ToString() + endRow.ToString() + adjPiece.currentX.ToString() + adjPiece.currentY.ToString());
+                                    int moveKey = int.Parse("1" + endCol.ToString() + endRow.ToString() + adjPiece.currentX.ToString() + adjPiece.currentY.ToString());
 
                                     endPosition = new Vector2Int(adjPiece.currentX, adjPiece.currentY);
                                     newMove2 = new Move(prevPosition, endPosition, cap1, cap2, choose, moveKey);

@@ -146,9 +146,8 @@ public class Horseman : WarBoardPiece
 
                     moves.Add(moveKey, newMove);
 
-                    moveKey = int.Parse(endCol.ToString() + endRow.ToString() + endCol.ToString() + endRow.ToString());
-                    // On (0,0) "0000" is 0, the key under which this move stands already.
-                    moves.TryAdd(moveKey, newMove);
+                    moveKey = int.Parse("1" + endCol.ToString() + endRow.ToString() + endCol.ToString() + endRow.ToString());
+                    moves.Add(moveKey, newMove);
 
                     foreach (WarBoardPiece adjPiece in adjPieces.Values)
                     {
@@ -157,7 +156,7 @@ public class Horseman : WarBoardPiece
                             cap2 = adjPiece;
                             newMove = new Move(prevPosition, endPosition, cap2, null, choose, moveKey);
 
-                            moveKey = int.Parse(endCol.ToString() + endRow.ToString() + adjPiece.currentX.ToString() + adjPiece.currentY.ToString());
+                            moveKey = int.Parse("1" + endCol.ToString() + endRow.ToString() + adjPiece.currentX.ToString() + adjPiece.currentY.ToString());
 
                             moves.Add(moveKey, newMove);
                         }
@@ -173,9 +172,8 @@ public class Horseman : WarBoardPiece
 
                     moves.Add(moveKey, newMove);
 
-                    moveKey = int.Parse(endCol.ToString() + endRow.ToString() + endCol.ToString() + endRow.ToString());
-                    // On (0,0) "0000" is 0, the key under which this move stands already.
-                    moves.TryAdd(moveKey, newMove);
+                    moveKey = int.Parse("1" + endCol.ToString() + endRow.ToString() + endCol.ToString() + endRow.ToString());
+                    moves.Add(moveKey, newMove);
 
                     foreach (WarBoardPiece adjPiece in adjPieces.Values)
                     {
@@ -189,10 +187,9 @@ public class Horseman : WarBoardPiece
 
                             moves.Add(moveKey, newMove);
 
-                            moveKey = int.Parse(endCol.ToString() + endRow.ToString() + adjPiece.currentX.ToString() + adjPiece.currentY.ToString());
+                            moveKey = int.Parse("1" + endCol.ToString() + endRow.ToString() + adjPiece.currentX.ToString() + adjPiece.currentY.ToString());
 
-                            // From (0,0) this key is the 2-digit one of the same move, added just above.
-                            moves.TryAdd(moveKey, newMove);
+                            moves.Add(moveKey, newMove);
                         }
                     }
 

@@ -85,7 +85,8 @@ public class WarBoard : MonoBehaviour
         }
         if (choiceTile >= 0)
         {
-            int key = 100 * choiceTile + tile;
+            // A choice's key is "1", the tile chosen and the second tile: the 1 keeps the zeros of tile 0.
+            int key = 10000 + 100 * choiceTile + tile;
             choiceTile = -1;
             if (currentlySelected.type != WarBoardPieceType.Fighter && availableMoves.TryGetValue(key, out Move chosen))
                 PlayMove(chosen, key, 0, true);

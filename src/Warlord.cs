@@ -150,7 +150,7 @@ public class Warlord : WarBoardPiece
                                 moves.Add(hash, move);
                             }
                             // Overtake Move
-                            hash = int.Parse(_x.ToString() + _y.ToString() + _x.ToString() + _y.ToString());
+                            hash = int.Parse("1" + _x.ToString() + _y.ToString() + _x.ToString() + _y.ToString());
                             move = new Move(Start, End, emptypiece, replace, choose, hash);
                             if (!moves.ContainsKey(hash))
                                 moves.Add(hash, move);
@@ -162,7 +162,7 @@ public class Warlord : WarBoardPiece
                             // Overtake choose move
                             emptypiece = adjP;
                             choose = true;
-                            hash = int.Parse(_x.ToString() + _y.ToString() + emptypiece.currentX.ToString() + emptypiece.currentY.ToString());
+                            hash = int.Parse("1" + _x.ToString() + _y.ToString() + emptypiece.currentX.ToString() + emptypiece.currentY.ToString());
                             move = new Move(Start, End, emptypiece, replace, choose, hash);
                             moves.Add(hash, move);
                         }

@@ -12,7 +12,7 @@ public class BoardTests : SceneTest
         WarBoardPiece second = Place(board, WarBoardPieceType.Archer, 1, 4, 6);
         Place(board, WarBoardPieceType.Warlord, 1, 0, 8);
         var before = (WarBoardPiece[,])board.WarBoardPieces.Clone();
-        Move move = elite.GetAvailableMoves(ref board.WarBoardPieces, 9, 9)[4546];
+        Move move = elite.GetAvailableMoves(ref board.WarBoardPieces, 9, 9)[14546];
         Assert.Same(first, move.Cap1);
         Assert.Same(second, move.Cap2);
 

@@ -67,9 +67,9 @@ public class PieceTests : SceneTest
         Assert.DoesNotContain(48, moves.Keys);
         Assert.Contains(84, moves.Keys);
         Assert.True(moves[64].Choose);
-        Assert.Null(moves[6464].Cap1);
-        Assert.Equal(((6, 4), enemy), (End(moves[6465]), moves[6465].Cap1));
-        Assert.Same(moves[6465], moves[65]);
+        Assert.Null(moves[16464].Cap1);
+        Assert.Equal(((6, 4), enemy), (End(moves[16465]), moves[16465].Cap1));
+        Assert.Same(moves[16465], moves[65]);
     }
 
     [Fact]
@@ -96,14 +96,14 @@ public class PieceTests : SceneTest
         WarBoardPiece enemy = Place(board, T.Fighter, 1, 4, 7);
         var moves = MovesOf(board, 4, 4);
         Assert.True(moves[46].Choose);
-        Assert.Null(moves[4646].Cap1);
-        Assert.Equal(((4, 6), enemy), (End(moves[4647]), moves[4647].Cap1));
+        Assert.Null(moves[14646].Cap1);
+        Assert.Equal(((4, 6), enemy), (End(moves[14647]), moves[14647].Cap1));
         Assert.Equal(((4, 6), enemy, false), (End(moves[47]), moves[47].Cap1, moves[47].Choose));
         Assert.DoesNotContain(42, moves.Keys.Where(k => moves[k].Cap1 != null));
     }
 
     [Fact]
-    public void MovesEndingOnTheCornerBesideAnEnemyDoNotClashOnKeyZero()
+    public void MovesEndingOnTheCornerBesideAnEnemyKeepKeysOfTheirOwn()
     {
         WarBoard board = EmptyBoard();
         Place(board, T.Horseman, 0, 2, 0);
@@ -119,5 +119,13 @@ public class PieceTests : SceneTest
         moves = MovesOf(board, 2, 0);
         Assert.Equal(((0, 0), archer, null), (End(moves[0]), moves[0].Cap1, moves[0].Cap2));
         Assert.Equal(((0, 1), archer), (End(moves[1]), moves[1].Cap1));
+
+        board = LocalGame((T.Elite, 0, 1, 1), (T.Archer, 1, 0, 0), (T.Fighter, 1, 0, 1), (T.Warlord, 0, 8, 0), (T.Warlord, 1, 8, 8));
+        WarBoardPiece elite = board.WarBoardPieces[1, 1];
+        board.SelectTile(11);
+        board.SelectTile(0);
+        board.SelectTile(1);
+        Assert.Same(elite, board.WarBoardPieces[0, 1]);
+        Assert.Null(board.WarBoardPieces[0, 0]);
     }
 }
