@@ -74,7 +74,7 @@ public class AI
             {
                 if ((Turn == true && piece.team == 0) || (Turn == false && piece.team == 1))
                 {
-                    var validmoves = piece.GetAvailableMoves(ref WB.WarBoardPieces, 9, 9);
+                    var validmoves = piece.GetAvailableMoves(ref WB.WarBoardPieces, TILECOUNTX, TILECOUNTY);
                     foreach (Move move in validmoves.Values)
                     {
                         // Moves whose start square is already empty on the live board are skipped.
