@@ -53,8 +53,7 @@ public class JsonDataService : IDataService
         try
         {
 
-            T data =  JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
-            return data;
+            return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
         }
         catch (Exception e)
         {

@@ -27,13 +27,11 @@ public class NetShareName : NetMessage
     {
         wrtr.WriteByte((byte)Code);
         wrtr.WriteInt(Team);
-        var charBytes = new List<int>();
         if (PlayerName != null)
         {
-            string playerBytes = PlayerName;
-            foreach (char c in playerBytes)
+            foreach (char c in PlayerName)
             {
-                wrtr.WriteInt((int)c);
+                wrtr.WriteInt(c);
             }
         }
         
