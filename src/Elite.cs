@@ -229,24 +229,24 @@ public class Elite : WarBoardPiece
             }
         }
 
-        List<int> capList1 = new List<int>();
-        List<int> capList2 = new List<int>();
+        List<int> choiceKeys = new List<int>();
+        List<int> captureKeys = new List<int>();
         bool addMove = false;
 
         foreach (KeyValuePair<int, Move> move in moves)
         {
             if (move.Value.Cap2 != null && move.Key > 99)
             {
-                capList1.Add(move.Key);
-                capList2.Add(move.Key % 100);
+                choiceKeys.Add(move.Key);
+                captureKeys.Add(move.Key % 100);
             }
         }
 
-        foreach (int num1 in capList2.Distinct().ToList())
+        foreach (int num1 in captureKeys.Distinct().ToList())
         {
             int count = 0;
 
-            foreach (int num2 in capList2)
+            foreach (int num2 in captureKeys)
             {
                 if (num1 == num2)
                 {
@@ -271,11 +271,11 @@ public class Elite : WarBoardPiece
 
             if (!addMove)
             {
-                if(!moves.ContainsKey(capList2[capList2.IndexOf(num1)]))
+                if(!moves.ContainsKey(captureKeys[captureKeys.IndexOf(num1)]))
                 {
-                    Move newMove = moves[capList1[capList2.IndexOf(num1)]];
+                    Move newMove = moves[choiceKeys[captureKeys.IndexOf(num1)]];
                     newMove.Choose = false;
-                    moves.Add(capList2[capList2.IndexOf(num1)], newMove);
+                    moves.Add(captureKeys[captureKeys.IndexOf(num1)], newMove);
                 }
 
             }

@@ -58,11 +58,11 @@ public class WarBoardPiece : MonoBehaviour
             freezePattern.Add((1,1));
             freezePattern.Add((1,-1));
             freezePattern.Add((-1,-1));
-            foreach (var (depthX, depthY) in freezePattern)
+            foreach (var (dirX, dirY) in freezePattern)
             {
-                for (int depth=1; depth<9; depth++)
+                for (int distance=1; distance<9; distance++)
                 {
-                    int _x = currentX + depthX*depth, _y = currentY + depthY*depth;
+                    int _x = currentX + dirX*distance, _y = currentY + dirY*distance;
                     if (_x >= 9 || _x < 0 || _y >= 9 || _y < 0)
                         break;
                     endPiece = board[_x, _y];

@@ -94,7 +94,7 @@ public class Warlord : WarBoardPiece
         Dictionary<int, Move> moves = new Dictionary<int, Move>();
         Vector2Int Start = new Vector2Int(currentX, currentY);
         Vector2Int End;
-        WarBoardPiece emptypiece = null;
+        WarBoardPiece cap1 = null;
         List<(int, int)> movePattern = new List<(int, int)>();
         movePattern.Add((-1,0));
         movePattern.Add((-1,1));
@@ -105,12 +105,12 @@ public class Warlord : WarBoardPiece
         movePattern.Add((0,-1));
         movePattern.Add((-1,-1));
         int _x, _y;
-        WarBoardPiece replace = null;
-        foreach (var (depthX, depthY) in movePattern)
+        WarBoardPiece cap2 = null;
+        foreach (var (dirX, dirY) in movePattern)
         {
-            for (int depth=1; depth<3; depth++)
+            for (int distance=1; distance<3; distance++)
             {
-                _x = currentX + depthX*depth; _y = currentY + depthY*depth;
+                _x = currentX + dirX*distance; _y = currentY + dirY*distance;
                 if (_x >= 9 || _x < 0 || _y >= 9 || _y < 0)
                     break;
                 endPiece = board[_x, _y];
@@ -121,11 +121,11 @@ public class Warlord : WarBoardPiece
                 {
                     Start = new Vector2Int(currentX, currentY);
                     End = new Vector2Int(_x, _y);
-                    emptypiece = null;
+                    cap1 = null;
                     bool choose = false;
-                    int hash = int.Parse(_x.ToString() + _y.ToString());
-                    Move move = new Move(Start, End, emptypiece, replace, choose, hash);
-                    moves.Add(hash, move);
+                    int moveKey = int.Parse(_x.ToString() + _y.ToString());
+                    Move move = new Move(Start, End, cap1, cap2, choose, moveKey);
+                    moves.Add(moveKey, move);
                     continue;
                 }
                  else if (count >= 1)
@@ -138,55 +138,55 @@ public class Warlord : WarBoardPiece
                         {
                             Start = new Vector2Int(currentX, currentY);
                             End = new Vector2Int(_x, _y);
-                            emptypiece = null;
+                            cap1 = null;
                             bool choose = true;
-                            int hash = int.Parse(_x.ToString() + _y.ToString());
-                            Move move = new Move(Start, End, emptypiece, replace, choose, hash);
-                            if (!moves.ContainsKey(hash))
-                                moves.Add(hash, move);
+                            int moveKey = int.Parse(_x.ToString() + _y.ToString());
+                            Move move = new Move(Start, End, cap1, cap2, choose, moveKey);
+                            if (!moves.ContainsKey(moveKey))
+                                moves.Add(moveKey, move);
                             else
                             {
-                                moves.Remove(hash);
-                                moves.Add(hash, move);
+                                moves.Remove(moveKey);
+                                moves.Add(moveKey, move);
                             }
                             // Overtake Move
-                            hash = int.Parse("1" + _x.ToString() + _y.ToString() + _x.ToString() + _y.ToString());
-                            move = new Move(Start, End, emptypiece, replace, choose, hash);
-                            if (!moves.ContainsKey(hash))
-                                moves.Add(hash, move);
+                            moveKey = int.Parse("1" + _x.ToString() + _y.ToString() + _x.ToString() + _y.ToString());
+                            move = new Move(Start, End, cap1, cap2, choose, moveKey);
+                            if (!moves.ContainsKey(moveKey))
+                                moves.Add(moveKey, move);
                             else
                             {
-                                moves.Remove(hash);
-                                moves.Add(hash, move);
+                                moves.Remove(moveKey);
+                                moves.Add(moveKey, move);
                             }
                             // Overtake choose move
-                            emptypiece = adjP;
+                            cap1 = adjP;
                             choose = true;
-                            hash = int.Parse("1" + _x.ToString() + _y.ToString() + emptypiece.currentX.ToString() + emptypiece.currentY.ToString());
-                            move = new Move(Start, End, emptypiece, replace, choose, hash);
-                            moves.Add(hash, move);
+                            moveKey = int.Parse("1" + _x.ToString() + _y.ToString() + cap1.currentX.ToString() + cap1.currentY.ToString());
+                            move = new Move(Start, End, cap1, cap2, choose, moveKey);
+                            moves.Add(moveKey, move);
                         }
                     }
                     continue;
                 }
             }
         }
-        List<int> keys = new List<int> { };
-        List<int> hashes = new List<int> { };
+        List<int> choiceKeys = new List<int> { };
+        List<int> captureKeys = new List<int> { };
         foreach (var item in moves)
         {
             if (item.Value.Cap1 != null && item.Key > 99)
             {
-                keys.Add(item.Key);
-                hashes.Add(item.Key%100);
+                choiceKeys.Add(item.Key);
+                captureKeys.Add(item.Key%100);
             }
         }
-        foreach (var item in hashes.Distinct().ToList())
+        foreach (var item in captureKeys.Distinct().ToList())
         {
             int count = 0;
-            foreach (var othr_hash in hashes)
+            foreach (var otherKey in captureKeys)
             {
-                if (item == othr_hash)
+                if (item == otherKey)
                 {
                     count++;
                     if (count > 1)
@@ -206,11 +206,11 @@ public class Warlord : WarBoardPiece
             {
                 result = false;
             }
-            if (!result && !moves.ContainsKey(hashes[hashes.IndexOf(item)]))
+            if (!result && !moves.ContainsKey(captureKeys[captureKeys.IndexOf(item)]))
             {
-                Move move = moves[keys[hashes.IndexOf(item)]];
+                Move move = moves[choiceKeys[captureKeys.IndexOf(item)]];
                 move.Choose = false;
-                moves.Add(hashes[hashes.IndexOf(item)], move);
+                moves.Add(captureKeys[captureKeys.IndexOf(item)], move);
             }
         }
 
