@@ -63,7 +63,7 @@ public class Mage : WarBoardPiece
             (-1, -1) // S-SW-SW
         };
 
-        List<WarBoardPiece> capturedPieces = new List<WarBoardPiece>();
+        List<WarBoardPiece> frozenPieces = new List<WarBoardPiece>();
         foreach ((int, int) dir in directions)
         {
             for (int i = 1; i < 9; i++)
@@ -78,13 +78,13 @@ public class Mage : WarBoardPiece
                     break;
                 else if (endPiece != null && endPiece.team != team && endPiece.type != WarBoardPieceType.Mage && endPiece.type != WarBoardPieceType.Warlord)
                 {
-                    capturedPieces.Add(endPiece);
+                    frozenPieces.Add(endPiece);
                 }
 
             }
         }
 
-        return capturedPieces;
+        return frozenPieces;
     }
 
 
@@ -101,7 +101,7 @@ public class Mage : WarBoardPiece
             (-1, -1) // S-SW-SW
         };
 
-        List<(int, int)> capturedPieces = new List<(int, int)>();
+        List<(int, int)> zoneTiles = new List<(int, int)>();
         foreach ((int, int) dir in directions)
         {
             bool setSafe = false;
@@ -118,7 +118,7 @@ public class Mage : WarBoardPiece
                 {
                     if (!setSafe)
                     {
-                        capturedPieces.Add((endCol, endRow));
+                        zoneTiles.Add((endCol, endRow));
                     }
                 }
                 else if (endPiece != null && endPiece.team == team)
@@ -129,7 +129,7 @@ public class Mage : WarBoardPiece
                     }
                     else
                     {
-                        capturedPieces.Add((endCol, endRow));
+                        zoneTiles.Add((endCol, endRow));
                         setSafe = true;
                     }
                 }
@@ -141,7 +141,7 @@ public class Mage : WarBoardPiece
                     }
                     else
                     {
-                        capturedPieces.Add((endCol, endRow));
+                        zoneTiles.Add((endCol, endRow));
                     }
                 }
                 else if (endPiece != null && endPiece.team != team && (endPiece.type == WarBoardPieceType.Mage || endPiece.type == WarBoardPieceType.Warlord))
@@ -151,6 +151,6 @@ public class Mage : WarBoardPiece
             }
         }
 
-        return capturedPieces;
+        return zoneTiles;
     }
 }
