@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using Unity.Collections;
 using Unity.Networking.Transport;
 using UnityEngine;
@@ -73,26 +72,15 @@ public class NetworkTests : SceneTest
         NetUtility.C_WELCOME += m => got[current].Add(m);
         NetUtility.C_STARTGAME += m => got[current].Add(m);
         NetUtility.C_MAKEMOVE += m => got[current].Add(m);
-        void Pump(Func<bool> until)
-        {
-            for (int i = 0; i < 400 && !until(); i++)
-            {
-                foreach (MonoBehaviour behaviour in MonoBehaviour.Live.ToArray())
-                {
-                    current = Array.IndexOf(clients, behaviour);
-                    behaviour.SendMessage("Update");
-                }
-                Thread.Sleep(5);
-            }
-        }
-        Pump(() => got[0].Count == 2 && got[1].Count == 2);
+        Action<MonoBehaviour> selectClient = behaviour => current = Array.IndexOf(clients, behaviour);
+        Pump(() => got[0].Count == 2 && got[1].Count == 2, selectClient);
         int teamOfFirst = ((NetWelcome)got[0][0]).Team;
         Assert.Equal(1 - teamOfFirst, ((NetWelcome)got[1][0]).Team);
         Assert.IsType<NetStartGame>(got[0][1]);
         Assert.IsType<NetStartGame>(got[1][1]);
 
         clients[0].SendToServer(new NetMakeMove { StartX = 4, StartY = 1, Move = 43, Team = teamOfFirst });
-        Pump(() => got[1].Count == 3);
+        Pump(() => got[1].Count == 3, selectClient);
         var move = Assert.IsType<NetMakeMove>(got[1][2]);
         Assert.Equal((4, 1, 43, teamOfFirst), (move.StartX, move.StartY, move.Move, move.Team));
     }

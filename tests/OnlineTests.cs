@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 using T = WarBoardPieceType;
@@ -44,20 +43,15 @@ public class OnlineTests : SceneTest
 
     private void Pump(Func<bool> until)
     {
-        for (int i = 0; i < 400 && !until(); i++)
+        Pump(until, behaviour =>
         {
-            foreach (MonoBehaviour behaviour in MonoBehaviour.Live.ToArray().Where(b => b is Client || b is Server))
+            if (players.TryGetValue(behaviour.gameObject, out var player))
             {
-                if (players.TryGetValue(behaviour.gameObject, out var player))
-                {
-                    for (int j = 0; j < clientCallbacks.Length; j++)
-                        clientCallbacks[j].SetValue(null, player.Item1[j]);
-                    PlayerPrefs.SetString("PlayerName", player.Item2);
-                }
-                behaviour.SendMessage("Update");
+                for (int j = 0; j < clientCallbacks.Length; j++)
+                    clientCallbacks[j].SetValue(null, player.Item1[j]);
+                PlayerPrefs.SetString("PlayerName", player.Item2);
             }
-            Thread.Sleep(5);
-        }
+        });
         Assert.True(until(), log.ToString());
     }
 

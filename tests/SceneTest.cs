@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -46,6 +47,23 @@ public abstract class SceneTest : IDisposable
             Place(board, type, team, x, y);
         board.CheckFreeze(ref board.WarBoardPieces);
         return board;
+    }
+
+    /// <summary>
+    /// Runs the live components' Update, as the player's frames do, until the condition holds (at most 400
+    /// rounds). beforeUpdate sets up each component's player before its Update.
+    /// </summary>
+    protected static void Pump(Func<bool> until, Action<MonoBehaviour> beforeUpdate)
+    {
+        for (int i = 0; i < 400 && !until(); i++)
+        {
+            foreach (MonoBehaviour behaviour in MonoBehaviour.Live.ToArray())
+            {
+                beforeUpdate(behaviour);
+                behaviour.SendMessage("Update");
+            }
+            Thread.Sleep(5);
+        }
     }
 
     protected static WarBoardPiece Place(WarBoard board, WarBoardPieceType type, int team, int x, int y)
